@@ -25,11 +25,9 @@ namespace SSDFirmwareUpdate
                 RegistryKey subKey = key.OpenSubKey(Constants.realSSDKey, true);
                 if (subKey != null)
                 {
-                    // The name "timeout" is lowercase here, while the setup writes "Timeout"; this
-                    // works because registry value names are not case-sensitive.
-                    bootTimeout = (int)subKey.GetValue("timeout");
+                    bootTimeout = (int)subKey.GetValue("Timeout");
                     guid = (String)subKey.GetValue("GUID");
-                    subKey.DeleteValue("timeout");
+                    subKey.DeleteValue("Timeout");
                     subKey.DeleteValue("GUID");
                     subKey.Close();
                 }
