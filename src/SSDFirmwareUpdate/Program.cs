@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace SSDFirmwareUpdate
 {
@@ -29,7 +30,20 @@ namespace SSDFirmwareUpdate
                 return Update();
             }
 
-            return Constants.FAILURE;
+            int status = Constants.SUCCESS;
+            MainForm form = new MainForm(new DefaultPersonalization());
+            form.AcceptedLicense += (sender, e) =>
+            {
+                // Update returns only when it does not restart the computer.
+                status = Update();
+                MessageBox.Show(status == Constants.FAILURE ? "The update could not be prepared."
+                    : status == Constants.NO_DRIVES_FOUND ? "No drive that this update is for was found."
+                    : "The drives already run the new firmware.", form.Text);
+                form.Close();
+            };
+            form.QuitNow += (sender, e) => form.Close();
+            Application.Run(form);
+            return status;
         }
 
         /// <summary>
