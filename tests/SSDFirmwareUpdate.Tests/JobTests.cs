@@ -63,10 +63,15 @@ namespace SSDFirmwareUpdate.Tests
             }
         }
 
-        // The values of a key of Mono's registry, which keeps each key as a folder.
+        // Mono's registry keeps each key as a folder, its values in values.xml.
+        private string Folder(string key)
+        {
+            return Path.Combine(root, "registry", "LocalMachine", key.ToLowerInvariant().Replace('\\', '/'));
+        }
+
         private Dictionary<string, string> Values(string key)
         {
-            string file = Path.Combine(root, "registry", "LocalMachine", key.ToLowerInvariant().Replace('\\', '/'), "values.xml");
+            string file = Path.Combine(Folder(key), "values.xml");
             return !File.Exists(file) ? null : XElement.Load(file).Elements("value").ToDictionary(v => (string)v.Attribute("name"), v => v.Value);
         }
 
@@ -111,7 +116,7 @@ namespace SSDFirmwareUpdate.Tests
         [InlineData(true)]
         public void CleanUpUndoesTheUpdate(bool baseKeyExisted)
         {
-            string baseKey = Path.Combine(root, "registry", "LocalMachine", "software", Constants.subKeyNornetra.ToLowerInvariant());
+            string baseKey = Folder(Constants.NornetraBaseKey);
             if (baseKeyExisted)
             {
                 Directory.CreateDirectory(baseKey);
@@ -125,7 +130,7 @@ namespace SSDFirmwareUpdate.Tests
             {
                 Assert.False(File.Exists(Path.Combine(Drive, file)), file);
             }
-            Assert.False(Directory.Exists(Path.Combine(baseKey, Constants.realSSDKey.ToLowerInvariant())));
+            Assert.False(Directory.Exists(Folder(Constants.NornetraBaseKey + "\\" + Constants.realSSDKey)));
             Assert.Equal(baseKeyExisted, Directory.Exists(baseKey));
             // The cleanup does not wait for its two runs of bcdedit.
             for (int i = 0; i < 100 && File.ReadAllText(Store) != "{bootmgr} timeout 30\n"; i++)
