@@ -37,6 +37,13 @@ namespace SSDFirmwareUpdate
                 System.Console.WriteLine("DeviceId=" + i.deviceId);
                 System.Console.WriteLine("InterfaceType=" + i.interfaceType);
 
+                // A disk without a model matches no pattern.
+                if (i.model == null)
+                {
+                    System.Console.WriteLine("\n");
+                    continue;
+                }
+
                 // Inside the brackets, "|" is a literal character, so "[1|2]" also accepts a model
                 // ending in "|", and "[M|V]" likewise accepts "|".
                 Match m = Regex.Match(i.model, @"^CT.{3}M500SSD[1|2]$");
@@ -64,9 +71,9 @@ namespace SSDFirmwareUpdate
             int deviceUpdated = 0;
             foreach (DriveInfo i in drives)
             {
-                // Exact, case-sensitive comparison with the configured firmware string; a null
-                // revision on a matched drive throws here.
-                if (i.firmwareRevision.Equals(Properties.Settings.Default.Firmware))
+                // Exact, case-sensitive comparison with the configured firmware string; a matched
+                // drive without a revision counts as not updated.
+                if (Properties.Settings.Default.Firmware.Equals(i.firmwareRevision))
                 {
                     deviceUpdated++;
                 }

@@ -11,6 +11,7 @@ namespace SSDFirmwareUpdate.Tests
         [InlineData(Constants.NO_DRIVES_FOUND, "Other Disk/OLD1")]
         [InlineData(Constants.SUCCESS, "TESTDAT0000AM/current", "Other Disk/OLD1")]
         [InlineData(Constants.FAILURE, "TESTDAT0000AM/OLD1", "TESTDAT1111AM/OLD1")]
+        [InlineData(Constants.FAILURE, "TESTDAT0000AM/")]
         [InlineData(Constants.AT_LEAST_ONE_REQUIRES_UPDATE, "TESTDAT0000AM/current", "TESTDAT1111AM/OLD1")]
         public void CheckStatusTellsWhetherTheMatchedDrivesNeedTheUpdate(int expected, params string[] drives)
         {
