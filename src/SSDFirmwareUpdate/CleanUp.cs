@@ -25,10 +25,10 @@ namespace SSDFirmwareUpdate
                 RegistryKey subKey = key.OpenSubKey(Constants.realSSDKey, true);
                 if (subKey != null)
                 {
-                    bootTimeout = (int)subKey.GetValue("Timeout");
+                    bootTimeout = (int)subKey.GetValue("Timeout", bootTimeout);
                     guid = (String)subKey.GetValue("GUID");
-                    subKey.DeleteValue("Timeout");
-                    subKey.DeleteValue("GUID");
+                    subKey.DeleteValue("Timeout", false);
+                    subKey.DeleteValue("GUID", false);
                     subKey.Close();
                 }
             }
@@ -78,6 +78,7 @@ namespace SSDFirmwareUpdate
             // Remove things we created in the registry
             if (key != null)
             {
+                key.Close();
                 // reopen this with write access
                 key = Registry.LocalMachine.OpenSubKey(Constants.NornetraBaseKey, true);
 
