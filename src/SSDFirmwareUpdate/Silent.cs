@@ -79,6 +79,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
@@ -111,6 +112,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS || returnValue == null)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
@@ -145,9 +147,10 @@ namespace SSDFirmwareUpdate
                     key.SetValue(Constants.NornetraBaseKeyCreatedBy, "TRUE");
                 }
 
-                key = key.CreateSubKey(Constants.realSSDKey);
-                key.SetValue("GUID", guid);
-                key.SetValue("Timeout", timeout);
+                RegistryKey subKey = key.CreateSubKey(Constants.realSSDKey);
+                subKey.SetValue("GUID", guid);
+                subKey.SetValue("Timeout", timeout);
+                subKey.Close();
                 key.Close();
 
                 key = Registry.LocalMachine;
@@ -155,6 +158,7 @@ namespace SSDFirmwareUpdate
                 // RunOnce starts this executable once at the next logon with "/cleanup" to undo
                 // these changes.
                 key.SetValue(Constants.RunOnceValue, executablePath + " /cleanup");
+                key.Close();
             }
             catch (Exception)
             {
@@ -170,6 +174,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
@@ -184,6 +189,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
@@ -198,6 +204,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
@@ -212,6 +219,7 @@ namespace SSDFirmwareUpdate
 
             if (bcdedit.ExitCode != Constants.BCD_SUCCESS)
             {
+                bcdedit.Close();
                 return Constants.FAILURE;
             }
 
