@@ -10,6 +10,6 @@ internal struct OVERLAPPED {
     public nuint Internal;
     public nuint InternalHigh;
     public uint Offset;
-    public uint OffetHigh;
+    public uint OffsetHigh;
     public nint EventHandle;
 }
