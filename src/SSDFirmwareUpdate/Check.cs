@@ -112,8 +112,8 @@ namespace SSDFirmwareUpdate
         /// </summary>
         public static bool IsAdmin()
         {
-            WindowsIdentity oPrincipal = WindowsIdentity.GetCurrent();
-            WindowsPrincipal principal = new WindowsPrincipal(oPrincipal);
+            WindowsIdentity identity = WindowsIdentity.GetCurrent();
+            WindowsPrincipal principal = new WindowsPrincipal(identity);
             return principal.IsInRole(WindowsBuiltInRole.Administrator);
         }
     }
