@@ -41,20 +41,20 @@ namespace SSDFirmwareUpdate
             start.Arguments = "/delete " + guid;
             start.CreateNoWindow = true;
             start.UseShellExecute = false;
-            Process delete = new Process();
-            delete.StartInfo = start;
+            Process bcdedit = new Process();
+            bcdedit.StartInfo = start;
             // Neither bcdedit call is awaited or checked, so both may still be running when the
             // files are deleted below.
-            delete.Start();
+            bcdedit.Start();
 
             // Reset the boot timeout
-            delete = new Process();
+            bcdedit = new Process();
             // The same ProcessStartInfo is reused; only the arguments change between the two runs.
             start.Arguments = "/timeout " + bootTimeout;
-            delete.StartInfo = start;
-            delete.Start();
+            bcdedit.StartInfo = start;
+            bcdedit.Start();
 
-            //Delete the files we created in the C:\ dircectory
+            //Delete the files we created in the C:\ directory
             if (System.IO.File.Exists("\\grldr.mbr"))
             {
                 System.IO.File.Delete("\\grldr.mbr");
