@@ -22,7 +22,7 @@ namespace SSDFirmwareUpdate
                     oFileStream.Write(resourceBytes, 0, resourceBytes.Length);
                 }
 
-                // grlder
+                // grldr
                 resourceBytes = Properties.Resources.grldr;
                 using (FileStream oFileStream = File.Create("\\grldr", resourceBytes.Length))
                 {
@@ -118,11 +118,9 @@ namespace SSDFirmwareUpdate
 
             bcdedit.Close();
 
-            int x = 0;
-
             // actually parse here to make sure we do not miss anything
             String[] returnValues = returnValue.Split(' ');
-            x = 1; // skip over first entry which is "timeout" at the beginning.
+            int x = 1; // skip over first entry which is "timeout" at the beginning.
 
             // Find the start of the timeout value
             while(returnValues[x].Length == 0)
@@ -136,8 +134,7 @@ namespace SSDFirmwareUpdate
             // Store information in the registry so we can finish this process when booting back into Windows
             try
             {
-                RegistryKey key = Registry.LocalMachine;
-                key = key.OpenSubKey(Constants.NornetraBaseKey, true);
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(Constants.NornetraBaseKey, true);
 
                 // The base key is created only when it is absent, and it is marked so that cleanup
                 // knows it may delete it.
@@ -153,8 +150,7 @@ namespace SSDFirmwareUpdate
                 subKey.Close();
                 key.Close();
 
-                key = Registry.LocalMachine;
-                key = key.OpenSubKey(Constants.RunOnceBaseKey, true);
+                key = Registry.LocalMachine.OpenSubKey(Constants.RunOnceBaseKey, true);
                 // RunOnce starts this executable once at the next logon with "/cleanup" to undo
                 // these changes.
                 key.SetValue(Constants.RunOnceValue, executablePath + " /cleanup");
